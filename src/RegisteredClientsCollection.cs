@@ -1,0 +1,174 @@
+using System;
+using System.Collections;
+
+namespace Valmebex.SMSMessaging
+{
+	/// <summary>
+	/// Stores Instances of objects implementing <see cref="ISMSClient"/>.
+	/// </summary>
+	public class RegisteredClientsCollection : CollectionBase
+	{
+		/// <summary>
+		/// Returns the <see cref="ISMSClient">ISMSClient</see> at 
+		/// the specified index.
+		/// </summary>
+		public ISMSClient this[int index]
+		{
+			get
+			{
+				return((ISMSClient) List[index]);
+			}
+			set
+			{
+				List[index] = value;
+			}
+		}
+
+
+		/// <summary>
+		/// Adds an object that implements <see cref="ISMSClient">ISMSClient</see>
+		/// to this <see cref="RegisteredClientsCollection">collection</see>.
+		/// </summary>
+		/// <param name="value">
+		/// The <see cref="ISMSClient">ISMSClient</see> to 
+		/// add to the end of the <see cref="RegisteredClientsCollection">collection</see>.
+		/// </param>
+		/// <returns>
+		/// The <see cref="RegisteredClientsCollection">collection</see> index at which the value has been added.
+		/// </returns>
+		public int Add(ISMSClient value)
+		{
+			return List.Add(value);
+		}
+
+		/// <summary>
+		/// Determines the index of a specific item in the <see cref="RegisteredClientsCollection">collection</see>. 
+		/// </summary>
+		/// <param name="value">The object to locate in the <see cref="RegisteredClientsCollection">collection</see>.
+		/// </param>
+		/// <returns>
+		/// The index of <paramref>value</paramref> if found in the list; otherwise, -1.
+		/// </returns>
+		public int IndexOf(ISMSClient value)
+		{
+			return List.IndexOf(value);
+		}
+
+		/// <summary>
+		/// Inserts an element into the <see cref="RegisteredClientsCollection">collection</see> at the specified 
+		/// index.
+		/// </summary>
+		/// <param name="value">
+		/// The <see cref="ISMSClient">ISMSClient</see> to insert.
+		/// </param>
+		public void Insert(int index, ISMSClient value)
+		{
+			List.Insert(index, value);
+		}
+
+
+		/// <summary>
+		/// Removes the first occurrence of a specific object from the 
+		/// <see cref="RegisteredClientsCollection">collection</see>.
+		/// </summary>
+		/// <param name="value">
+		/// The <see cref="ISMSClient">ISMSClient</see> to remove.
+		/// </param>
+		public void Remove(ISMSClient value)
+		{
+			List.Remove(value);
+		}
+
+		/// <summary>
+		/// Determines whether the <see cref="RegisteredClientsCollection">collection</see> contains a specific 
+		/// element.
+		/// </summary>
+		/// <param name="value">
+		/// The <see cref="ISMSClient">ISMSClient</see> to locate.
+		/// </param>
+		/// <returns>
+		/// <see langword="true"/> if value is found in the <see cref="RegisteredClientsCollection">collection</see>; 
+		/// otherwise, <see langword="false"/>.
+		/// </returns>
+		public bool Contains(ISMSClient value)
+		{
+			return List.Contains(value);
+		}
+
+		/// <summary>
+		/// Performs additional custom processes when validating a value.
+		/// </summary>
+		/// <param name="index">
+		/// The index at which the value is inserted.
+		/// </param>
+		/// <param name="value">
+		/// The value to insert.
+		/// </param>
+		protected override void OnInsert(int index, Object value) 
+		{
+			if (value == null || value is ISMSClient)
+			{
+				return;
+			}
+			throw new ArgumentException(
+				"value must be of type ISMSClient.", "value"); 
+		}
+
+		/// <summary>
+		/// Performs additional custom processes when validating a value.
+		/// </summary>
+		/// <param name="index">
+		/// The index of the value being removed.
+		/// </param>
+		/// <param name="value">
+		/// The value to remove.
+		/// </param>
+		protected override void OnRemove(int index, Object value)
+		{
+			if (value == null || value is ISMSClient)
+			{
+				return;
+			}
+			throw new ArgumentException(
+				"value must be of type ISMSClient.", "value"); 	
+		}
+
+		/// <summary>
+		/// Performs additional custom processes when validating a value.
+		/// </summary>
+		/// <param name="index">
+		/// The index of the value being replaced.
+		/// </param>
+		/// <param name="oldValue">
+		/// The value being replaced.
+		/// </param>
+		/// <param name="newValue">
+		/// The new value.
+		/// </param>
+		protected override void OnSet(int index, Object oldValue, Object newValue)
+		{
+			if (newValue == null || newValue is ISMSClient)
+			{
+				return;
+			}
+			throw new ArgumentException(
+				"newValue must be of type ISMSClient.", "newValue"); 	
+		}
+
+		/// <summary>
+		/// Performs additional custom processes when validating a value.
+		/// </summary>
+		/// <param name="value">
+		/// The value to validate.
+		/// </param>
+		protected override void OnValidate(Object value)
+		{
+			if (value == null || value is ISMSClient)
+			{
+				return;
+			}
+			throw new ArgumentException(
+				"value must be of type ISMSClient.");
+		}
+	}
+}
