@@ -104,10 +104,9 @@ namespace Valmebex.SMSMessaging
 			remove
 			{
 				InternalSMSMessageTimeout -= value;
-				if (InternalSMSMessageTimeout.GetInvocationList().Length == 0)
+				if (InternalSMSMessageTimeout == null)
 				{
-					m_objTimer.Dispose();
-					m_objTimer = null;
+					CancelExpiry();
 				}
 			}
 		}
@@ -464,9 +463,9 @@ namespace Valmebex.SMSMessaging
                 continue;
 
             // Create an array that is half the size of the
-            // incoming PDU string
+            // incoming PDU string, less the trailing LFs
             byte h=0;
-            byte[] ba = new byte[strPDUData.Length/2];
+            byte[] ba = new byte[(strPDUData.Length-i)/2];
             Array.Clear(ba,0,ba.Length);
 
             // Loop to scan each pair of chars, and convert

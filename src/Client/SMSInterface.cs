@@ -167,8 +167,9 @@ namespace Valmebex.SMSMessaging.Client
 			{
 				m_objInterfaces.Add(smsinterface);
 			}
-            // Each call adds another subscription. Adding the same interface twice makes every
-            // send event forward the message to the server twice.
+            // Drop any earlier subscription first, so that one send event forwards the message
+            // to the server once, however often interfaces are added or reconnected.
+            this.SendSMSEvent -= new SendSMSEventHandler(OnSendSMSEvent);
             this.SendSMSEvent += new SendSMSEventHandler(OnSendSMSEvent);
 			try
 			{

@@ -14,7 +14,7 @@ namespace Valmebex.SMSMessaging.Server
 	/// <seealso cref="ISMSServer"/>
 	/// <seealso cref="ISMSRemoteObject"/>
 	[Serializable]
-	public class SMSServer : ISMSServer, ISMSRemoteObject
+	public class SMSServer : MarshalByRefObject, ISMSServer, ISMSRemoteObject
 	{
 		#region Constants
 		private const String SERVER_CONFIGURATION_FILENAME = "SMSServer.config.xml";
