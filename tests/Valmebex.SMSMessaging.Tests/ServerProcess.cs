@@ -60,7 +60,7 @@ namespace Valmebex.SMSMessaging.Tests
 
 		public void Dispose()
 		{
-			Process.GetProcessById(m_objProcess.Id).Kill();
+			m_objProcess.Kill();
 			m_objProcess.WaitForExit();
 		}
 	}
