@@ -219,7 +219,11 @@ namespace Valmebex.SMSMessaging
 			set 
 			{ 
 				_expirationPeriod = value;
-				CancelExpiry();
+				// Stops a running countdown but keeps the timer of the subscribed handlers
+				if (m_objTimer != null)
+				{
+					m_objTimer.Change(Timeout.Infinite, Timeout.Infinite);
+				}
 			}
 		}
 
@@ -459,7 +463,7 @@ namespace Valmebex.SMSMessaging
         {
             // Count any trailing LFs in the incoming PDU
             int i;
-            for (i = 0; strPDUData.Length >0 && strPDUData[strPDUData.Length -1 -i] == '\n'; i++)
+            for (i = 0; strPDUData.Length >i && strPDUData[strPDUData.Length -1 -i] == '\n'; i++)
                 continue;
 
             // Create an array that is half the size of the

@@ -49,7 +49,10 @@ namespace Valmebex.SMSMessaging
 			objClient.ReceiveCallback("Client has been registered with the remote server.");
 
 			// Run confirm receipt back at the server
-			server.ReceiveCallback("Client Added");
+			if (server != null)
+			{
+				server.ReceiveCallback("Client Added");
+			}
 		}
 
 		public void RemoveClient(ISMSClient objClient)
@@ -69,7 +72,10 @@ namespace Valmebex.SMSMessaging
 
 			}
 			// Run confirm receipt back at the server
-			server.ReceiveCallback("Client Removed");
+			if (server != null)
+			{
+				server.ReceiveCallback("Client Removed");
+			}
 		}
 
 		/// <summary>
@@ -121,7 +127,10 @@ namespace Valmebex.SMSMessaging
 				}
 				catch
 				{
-					server.HandleListenerRemoved("***Recheck All Listeners***");
+					if (server != null)
+					{
+						server.HandleListenerRemoved("***Recheck All Listeners***");
+					}
 				}
 			}
 		}
@@ -130,7 +139,15 @@ namespace Valmebex.SMSMessaging
 		{
 			foreach (ISMSClient objRegClient in objRegisteredClients)
 			{
-				objRegClient.MessageReceipt(Message, Success);
+				try
+				{
+					objRegClient.MessageReceipt(Message, Success);
+				}
+				catch (Exception ex)
+				{
+					// A client that went away without unregistering must not keep the receipt from the others
+					ErrorLogger.LogError("*** ERROR IN REMOTE OBJECT : "+ex);
+				}
 			}
 		}
 

@@ -84,6 +84,7 @@ namespace Valmebex.SMSMessaging.Client
                             process.StartInfo.FileName = objSMSServerFile.FullName;
                             process.StartInfo.WorkingDirectory = objSMSServerFile.DirectoryName;
                         }
+                        process.Dispose();
 
                         int connectRetry = 0;
                         int maxConnectRetry = 3;
@@ -109,12 +110,11 @@ namespace Valmebex.SMSMessaging.Client
 		{
             try
             {
-                // Reads the shared static flag, so this can run when another instance made the
-                // connection.
+                // Unsubscribes this instance alone: the shared connection flag and the host's
+                // listeners may belong to another instance that holds the connection.
                 if(m_bConnectedToServer)
                 {
                     StopListeningForRemoteCalls();
-                    StopRemoting();
                 }
             }
             catch
@@ -147,9 +147,8 @@ namespace Valmebex.SMSMessaging.Client
         /// <param name="disposing"></param>
         protected virtual void Dispose(bool disposing)
         {
-            // Guards the teardown so that Dispose followed by the finalizer runs StopRemoting only
-            // once.
-            if (!m_bDisposed)
+            // Only Dispose tears down the shared connection, and only once; the finalizer leaves it.
+            if (!m_bDisposed && disposing)
             {
                 StopRemoting();
             }
@@ -175,9 +174,10 @@ namespace Valmebex.SMSMessaging.Client
 			{
 				m_objSMSRemote.HandleInterfaceAdded(smsinterface);
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
-				//silently do nothing
+				ErrorLogger.LogError("SMSInterface - Adding interface failed.\n" + e.ToString());
+				return;
 			}
             ErrorLogger.LogError("SMSInterface - Adding interface successful");
 		}

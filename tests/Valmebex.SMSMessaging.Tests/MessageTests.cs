@@ -27,6 +27,7 @@ namespace Valmebex.SMSMessaging.Tests
 		public void PDUWithTrailingLineFeedsGivesOnlyItsBytes()
 		{
 			Assert.Equal(new byte[] { 0x0A, 0x0B }, SMSMessage.PDUStringToArray("0A0B\n\n"));
+			Assert.Empty(SMSMessage.PDUStringToArray("\n"));
 		}
 
 		[Fact]
@@ -44,8 +45,9 @@ namespace Valmebex.SMSMessaging.Tests
 			SMSMessage objSMS = new SMSMessage("+447700900001", "hello");
 			ManualResetEvent objExpired = new ManualResetEvent(false);
 			SMSMessage objExpiredSMS = null;
-			objSMS.ExpirationPeriod = TimeSpan.FromMilliseconds(100);
+			// The handler first, then the period: setting the period keeps the handler's timer
 			objSMS.SMSMessageTimeout += delegate(object sender, SMSMessageEventArgs e) { objExpiredSMS = e.m_objSMSMessage; objExpired.Set(); };
+			objSMS.ExpirationPeriod = TimeSpan.FromMilliseconds(100);
 
 			Assert.True(objSMS.StartExpiry());
 			Assert.True(objExpired.WaitOne(5000));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Runtime.Remoting;
 using System.Threading;
 using Valmebex.SMSMessaging.Client;
@@ -44,6 +45,13 @@ namespace Valmebex.SMSMessaging.Tests
 			string strFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "client");
 			Directory.CreateDirectory(strFolder);
 			Environment.CurrentDirectory = strFolder;
+		}
+
+		/// <summary>Leaves an unconnected instance for the garbage collector to finalize.</summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void Abandon()
+		{
+			new SMSInterface(new ExamplePlugin("SMS"), false);
 		}
 
 		private static List<string> Received(SMSInterface objClient)
@@ -96,10 +104,16 @@ namespace Valmebex.SMSMessaging.Tests
 		{
 			MoveToEmptyFolder();
 			Assert.Equal("", SMSInterface.GetSMSServerPath());
+			AppDomain objDomain = AppDomain.CreateDomain("SMSRemote without a server");
 			using (SMSInterface objClient = new SMSInterface(new ExamplePlugin("SMS")))
 			{
 				Assert.False(objClient.ConnectedToServer);
+
+				// A hub that no server has joined yet still takes the client
+				SMSRemote objHub = (SMSRemote)objDomain.CreateInstanceAndUnwrap(typeof(SMSRemote).Assembly.FullName, typeof(SMSRemote).FullName);
+				objHub.AddClient(objClient);
 			}
+			AppDomain.Unload(objDomain);
 		}
 
 		[Fact]
@@ -182,14 +196,28 @@ namespace Valmebex.SMSMessaging.Tests
 		public void ReceiptsFromTheServerReachTheClient()
 		{
 			using (ServerProcess objServer = new ServerProcess())
-			using (SMSInterface objClient = Connect(new ExamplePlugin("SMS")))
 			{
-				SMSInterface.MessageReceiptEventArgs objReceipt = null;
-				objClient.MessageReceiptEvent += delegate(object sender, SMSInterface.MessageReceiptEventArgs e) { objReceipt = e; };
-				objClient.SendSMS(new SMSMessage("+447700900001", "receipt please"));
+				// An example client that registers first, then ends without unregistering
+				ProcessStartInfo objInfo = new ProcessStartInfo("mono", "SMSClient.exe OTHER");
+				objInfo.WorkingDirectory = Path.Combine(ServerProcess.BuildDir, "SMSClient");
+				objInfo.UseShellExecute = false;
+				objInfo.RedirectStandardInput = true;
+				using (Process objGone = Process.Start(objInfo))
+				{
+					objServer.WaitFor("Listener added: OTHER");
+					objGone.Kill();
+					objGone.WaitForExit();
+				}
 
-				Assert.Equal("receipt please", objReceipt.Message);
-				Assert.True(objReceipt.Success);
+				using (SMSInterface objClient = Connect(new ExamplePlugin("SMS")))
+				{
+					SMSInterface.MessageReceiptEventArgs objReceipt = null;
+					objClient.MessageReceiptEvent += delegate(object sender, SMSInterface.MessageReceiptEventArgs e) { objReceipt = e; };
+					objClient.SendSMS(new SMSMessage("+447700900001", "receipt please"));
+
+					Assert.Equal("receipt please", objReceipt.Message);
+					Assert.True(objReceipt.Success);
+				}
 			}
 		}
 
@@ -221,6 +249,10 @@ namespace Valmebex.SMSMessaging.Tests
 			using (ServerProcess objServer = new ServerProcess())
 			{
 				SMSInterface objClient = Connect(objPlugin);
+				Abandon();
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+				Assert.True(objClient.ConnectedToServer);
 				Assert.True(objClient.ReconnectToServer(objPlugin));
 				objServer.WaitFor("Listener added: SMS", 2);
 
