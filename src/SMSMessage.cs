@@ -65,7 +65,7 @@ namespace Valmebex.SMSMessaging
 		private String _message = String.Empty;
 		private String _smstype = DEFAULT_SMSTYPE;
 		private String _phoneNumber = "";
-		private String _encryptedPhoneNumber = "";
+		private String _internationalPhoneNumber = "";
 		private Byte[] _binarymessage;
 		private String m_strSiteName = "";
 
@@ -91,8 +91,7 @@ namespace Valmebex.SMSMessaging
 				{
 					if (m_objTimer == null && value != null)
 					{
-						TimerCallback TimerDelegate = new TimerCallback(OnSMSMessageTimeout);
-						m_objTimer = new Timer(TimerDelegate, this,-1,-1);
+						m_objTimer = new Timer(new TimerCallback(OnSMSMessageTimeout), this, Timeout.Infinite, Timeout.Infinite);
 					}
 
 					InternalSMSMessageTimeout += value;
@@ -205,8 +204,8 @@ namespace Valmebex.SMSMessaging
 		/// </summary>
 		public String InternationalPhoneNumber
 		{
-			get { return _encryptedPhoneNumber; }
-			set { _encryptedPhoneNumber = value; }
+			get { return _internationalPhoneNumber; }
+			set { _internationalPhoneNumber = value; }
 		}
 
 				/// <summary>
@@ -341,7 +340,7 @@ namespace Valmebex.SMSMessaging
                 binaryMessage
                 : ((_blnIsBinary) ? PDUStringToArray(message) : StringToArray(message));
 
-			_datestamp = (datestamp != DateTime.MinValue) ? datestamp : DateTime.MinValue;
+			_datestamp = datestamp;
 
 			m_objExpectedReplies = new ArrayList();
 		}
@@ -357,9 +356,9 @@ namespace Valmebex.SMSMessaging
 			_phoneNumber = info.GetString("_phoneNumber");
 			_message = info.GetString("_message");
 			_blnIsBinary = info.GetBoolean("_blnIsBinary");
-			_binarymessage = Convert.FromBase64String((String)info.GetValue("_binarymessage", typeof(String)));
+			_binarymessage = Convert.FromBase64String(info.GetString("_binarymessage"));
 			_datestamp = info.GetDateTime("_datestamp");
-			_encryptedPhoneNumber = info.GetString("_encryptedPhoneNumber");
+			_internationalPhoneNumber = info.GetString("_encryptedPhoneNumber");
 
 			_expirationPeriod = info.GetValue("_expirationPeriod", typeof(TimeSpan));
 			CancelExpiry();
@@ -547,13 +546,11 @@ namespace Valmebex.SMSMessaging
 		{
 			info.AddValue("_smstype", _smstype);
 			info.AddValue("_phoneNumber", _phoneNumber);
-			info.AddValue("_encryptedPhoneNumber", _encryptedPhoneNumber);
+			info.AddValue("_encryptedPhoneNumber", _internationalPhoneNumber);
 			info.AddValue("_message", _message);
 			info.AddValue("_blnIsBinary", _blnIsBinary);
 
-			String s = Convert.ToBase64String(_binarymessage);
-
-			info.AddValue("_binarymessage", s);
+			info.AddValue("_binarymessage", Convert.ToBase64String(_binarymessage));
 			info.AddValue("_datestamp", _datestamp);
 			info.AddValue("_expirationPeriod", _expirationPeriod);
 
