@@ -78,8 +78,7 @@ namespace Valmebex.SMSMessaging.Server
 				RemotingConfiguration.Configure(SERVER_CONFIGURATION_FILENAME);
 
 				// Find the registered remote type we want an instance of
-				WellKnownServiceTypeEntry[] entries;
-				entries = RemotingConfiguration.GetRegisteredWellKnownServiceTypes();
+				WellKnownServiceTypeEntry[] entries = RemotingConfiguration.GetRegisteredWellKnownServiceTypes();
 
 				IChannel channel = ChannelServices.GetChannel("tcp");
 				if(channel == null)
@@ -239,7 +238,6 @@ namespace Valmebex.SMSMessaging.Server
 		{
 			try
 			{
-				objSMSRemote.GetSMSInterfaces();
 				return objSMSRemote.GetSMSInterfaces();
 			}
 			catch
