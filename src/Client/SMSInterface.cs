@@ -270,8 +270,8 @@ namespace Valmebex.SMSMessaging.Client
 
             try
             {
-                ErrorLogger.LogError(Assembly.GetExecutingAssembly().Location.ToString());
-                ErrorLogger.LogError(Assembly.GetEntryAssembly().Location.ToString());
+                ErrorLogger.LogError(Assembly.GetExecutingAssembly().Location);
+                ErrorLogger.LogError(Assembly.GetEntryAssembly().Location);
                 
                 ErrorLogger.LogError(string.Format("Attempting to configure SMS remote using {0}...", CLIENT_CONFIGURATION_FILENAME));
 
@@ -285,9 +285,7 @@ namespace Valmebex.SMSMessaging.Client
                     m_bChannelRegistered = true;
                 }               
 
-				WellKnownClientTypeEntry[] remoteClientObjects;
-
-				remoteClientObjects = RemotingConfiguration.GetRegisteredWellKnownClientTypes();
+				WellKnownClientTypeEntry[] remoteClientObjects = RemotingConfiguration.GetRegisteredWellKnownClientTypes();
 				
 				if(remoteClientObjects != null)
 				{
@@ -442,11 +440,11 @@ namespace Valmebex.SMSMessaging.Client
                 }
                 catch (System.Net.WebException e)
                 {
-                    ErrorLogger.LogError("Failed to connect to server.\n" + e.Message.ToString());
+                    ErrorLogger.LogError("Failed to connect to server.\n" + e.Message);
                 }
                 catch (Exception e)
                 {
-                    ErrorLogger.LogError("Failed.\n" + e.Message.ToString());
+                    ErrorLogger.LogError("Failed.\n" + e.Message);
                 }
             }
             else
@@ -469,11 +467,11 @@ namespace Valmebex.SMSMessaging.Client
                     }
                     catch (System.Net.WebException e)
                     {
-                        ErrorLogger.LogError("Failed to connect to server.\n" + e.Message.ToString());
+                        ErrorLogger.LogError("Failed to connect to server.\n" + e.Message);
                     }
                     catch (Exception e)
                     {
-                        ErrorLogger.LogError("Failed.\n" + e.Message.ToString());
+                        ErrorLogger.LogError("Failed.\n" + e.Message);
                     }
                 }
                 else
