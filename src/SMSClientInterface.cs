@@ -1,5 +1,3 @@
-using Valmebex.SMSMessaging;
-
 namespace Valmebex.SMSMessaging
 {
     public delegate void dlgSMSMessageTimeout(object sender, SMSMessageEventArgs e);
